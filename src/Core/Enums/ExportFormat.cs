@@ -1,0 +1,3 @@
+namespace VoicesToText.Core.Enums;
+
+public enum ExportFormat { Txt, Docx, Pdf, Srt, Vtt }

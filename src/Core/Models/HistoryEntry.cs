@@ -1,0 +1,3 @@
+namespace VoicesToText.Core.Models;
+
+public record HistoryEntry(string Id, string FileName, DateTime TranscribedAt, string Text);

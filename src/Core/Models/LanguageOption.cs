@@ -1,0 +1,3 @@
+namespace VoicesToText.Core.Models;
+
+public record LanguageOption(string Code, string Name);

@@ -1,0 +1,6 @@
+namespace VoicesToText.Core.Models;
+
+public class TranscriptionOptions
+{
+    public string Language { get; set; } = "auto";
+}

@@ -1,0 +1,3 @@
+namespace VoicesToText.Core.Models;
+
+public record TranscriptionSegment(TimeSpan Start, TimeSpan End, string Text);

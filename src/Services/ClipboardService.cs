@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace VoicesToText.App.Services;
+
+public class ClipboardService
+{
+    public void CopyToClipboard(string text) => Clipboard.SetText(text);
+}
