@@ -124,6 +124,7 @@ public partial class MainViewModel : ObservableObject
     {
         // Without a selected file the command does nothing.
         if (SelectedFilePath is null) return;
+        var filePath = SelectedFilePath;
 
         // The model name is captured once, so the download, the path lookup and the transcription
         // all use the same model even if the user changes the selection during an await.
@@ -211,9 +212,9 @@ public partial class MainViewModel : ObservableObject
         {
             StatusMessage = "Extraction audio…";
             ProgressValue = 10;
-            wavPath = await _audioExtractor.ExtractToWavAsync(SelectedFilePath, _cts.Token);
+            wavPath = await _audioExtractor.ExtractToWavAsync(filePath, _cts.Token);
             // The duration is read from the original file, not from the extracted WAV.
-            var duration = await _audioExtractor.GetDurationAsync(SelectedFilePath);
+            var duration = await _audioExtractor.GetDurationAsync(filePath);
 
             StatusMessage = "Transcription en cours…";
             ProgressValue = 30;
@@ -235,7 +236,7 @@ public partial class MainViewModel : ObservableObject
             // measured duration alongside the segments.
             var finalResult = new TranscriptionResult
             {
-                SourceFilePath = SelectedFilePath,
+                SourceFilePath = filePath,
                 Language = result.Language,
                 ModelName = result.ModelName,
                 Duration = duration,
