@@ -159,7 +159,7 @@ public partial class MainViewModel : ObservableObject
                     ProgressValue = p * 100;
                     StatusMessage = $"Téléchargement du modèle {modelInfo.DisplayName}… {p * 100:F0} %";
                 });
-                await _modelManager.UpdateModelAsync(selectedModel, modelProgress, _cts.Token);
+                await _modelManager.DownloadModelAsync(selectedModel, modelProgress, _cts.Token);
                 AvailableModels = _modelManager.GetAvailableModels();
                 // The captured name is written back after AvailableModels is replaced, so the
                 // selection stays on the model just downloaded.

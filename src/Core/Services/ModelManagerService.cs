@@ -30,7 +30,7 @@ public class ModelManagerService
 
     private string FilePath(string name) => Path.Combine(_modelsFolder, $"ggml-{name}.bin");
 
-    public async Task UpdateModelAsync(string name, IProgress<double> progress, CancellationToken ct)
+    public async Task DownloadModelAsync(string name, IProgress<double> progress, CancellationToken ct)
     {
         using var response = (await _http.GetAsync($"{_downloadUrl}ggml-{name}.bin", HttpCompletionOption.ResponseHeadersRead, ct))
             .EnsureSuccessStatusCode();
